@@ -235,8 +235,8 @@ public class GobangNetwork : MonoBehaviour {
 
                 // Ending the game here also stops board input and suppresses later error windows.
                 GameManager.isOver = true;
-                GameObject giveUpObj2 = ui.transform.Find("GiveUpWindows").gameObject;
-                giveUpObj2.SetActive(false);
+                GameObject giveUpObj3 = ui.transform.Find("GiveUpWindows").gameObject;
+                giveUpObj3.SetActive(false);
                 GameObject resultObj2 = ui.transform.Find("ResultWindows").gameObject;
                 GameObject result2 = resultObj2.transform.Find("Result").gameObject;
                 GameObject gameOverObj = result2.transform.Find("GameOver").gameObject;
