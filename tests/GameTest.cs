@@ -77,14 +77,17 @@ public abstract class GameTest : IDisposable {
         run(("type UI/Main/InputField/Text Alice\nUI onButtonClick login\nUI onButtonClick " + button).Split('\n'));
         Assert.Contains("UI/OpeningHint/Text: 正在匹配对手...", Host.show());
         opponent.connect(key, 30000);
-        send("name", "gameVersion", "version", version);
         while (true) {
             byte v = (byte)expect("offensive")["v"];
+            send("name", "gameVersion", "version", version);
             if (gameBlack ? v > 0 : v < 255) {
                 send("name", "offensive", "v", (byte)(gameBlack ? v - 1 : v + 1));
                 break;
             }
             send("name", "offensive", "v", v);
+        }
+        for (int i = 0; i < 50 && GameManager.userColor == string.Empty; i++) {
+            run("wait 0.1");
         }
         run("wait 0.5");
         Assert.Equal(gameBlack ? "Black" : "White", GameManager.userColor);

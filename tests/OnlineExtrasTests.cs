@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -73,8 +74,8 @@ public class OnlineExtrasTests : GameTest {
         Image signal = GameObject.Find("SignalIcon").GetComponent<Image>();
         // The opponent answers pings only when it polls, so its pause sets the round trip.
         foreach (int pause in new[] { 450, 50, 800 }) {
-            for (int i = 0; i < 4; i++) {
-                run("wait 0.5");
+            for (Stopwatch clock = Stopwatch.StartNew(); clock.ElapsedMilliseconds < 2500; ) {
+                run("wait 0.3");
                 Thread.Sleep(pause);
                 opponent.receive();
             }
