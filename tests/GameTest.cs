@@ -75,6 +75,11 @@ public abstract class GameTest : IDisposable {
     /// <summary>Logs in, presses the mode button and matches the opponent; the game plays Black if gameBlack.</summary>
     protected void connect(string button, string key, bool gameBlack, int version = Config.gameVersion) {
         run(("type UI/Main/InputField/Text Alice\nUI onButtonClick login\nUI onButtonClick " + button).Split('\n'));
+        match(key, gameBlack, version);
+    }
+
+    /// <summary>Matches the opponent with the PVP scene that is matching now.</summary>
+    protected void match(string key, bool gameBlack, int version = Config.gameVersion) {
         Assert.Contains("UI/OpeningHint/Text: 正在匹配对手...", Host.show());
         opponent.connect(key, 30000);
         while (true) {

@@ -92,7 +92,7 @@ public class OnlineTests : GameTest {
         Assert.DoesNotContain("ErrorWindows", run("Game onButtonClick closeErrorWindows", "show"));
 
         run("Game onButtonClick retry");
-        connect("lan", "lan", false);
+        match("lan", false);
         run("Game onButtonClick main", "wait 0.5");
         opponent.receive();
         Assert.True(opponent.isDisconnect());
