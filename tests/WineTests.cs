@@ -15,8 +15,10 @@ public class WineTests : GameTest {
         Assert.Contains("UI/UserInfo/Undo", screen);
         Assert.Contains("Chess/Pieces/Sign", screen);
 
-        screen = run("wait 3", "show");
+        screen = run("wait 2.1", "show");
         Assert.DoesNotContain("Undo", screen);
+        Assert.Equal(0, count('O'));
+        run("wait 1");
         Assert.Equal(1, count('O'));
         run("tap 7 7", "tap 20 3", "wait 3");
         Assert.Equal(1, count('X'));
@@ -69,8 +71,14 @@ public class WineTests : GameTest {
         screen = run("UI onButtonClick continue", "tap 7 7", "show");
         Assert.DoesNotContain("MenuWindows", screen);
         Assert.Equal('X', at(7, 7));
+        run("wait 3");
+        Vector3 answer = GameObject.Find("Sign").transform.position;
         run("UI onButtonClick retry");
         Assert.Equal(0, count('X'));
+        // A new game for the computer too: the same move gets the same answer.
+        run("tap 7 7", "wait 3");
+        Assert.Equal(answer.x, GameObject.Find("Sign").transform.position.x);
+        Assert.Equal(answer.y, GameObject.Find("Sign").transform.position.y);
 
         GameObject ui = GameObject.Find("UI");
         ui.transform.Find("ResultWindows").gameObject.SetActive(true);
