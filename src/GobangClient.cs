@@ -94,7 +94,7 @@ public class GobangClient {
                 int y = (int)data["y"];
                 string turn = (string)data["turn"];
                 inputManager.setPiece(x, y, turn);
-                GameObject.Find("Game").GetComponent<GameManager>().updateChess(x, y, turn);
+                gobangNetwork.GetComponent<GameManager>().updateChess(x, y, turn);
                 break;
             }
             case "lose":
