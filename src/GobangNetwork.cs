@@ -119,11 +119,14 @@ public class GobangNetwork : MonoBehaviour {
     }
 
     /// <summary>
-    /// These labels must match the ones passed to onSubStart in Start.
+    /// These labels must match the ones passed to onSubStart in Start. The client's mode tells a
+    /// playback scene, since "load" sets the static mode before this scene is destroyed.
     /// </summary>
     void OnDestroy() {
         //退出
-        if (group == string.Empty) {
+        if (Nanolink.NanoClient.getInt("mode", -1) == 0) {
+            Obberel.AppLogger.onSubEnd("PVP-Playback");
+        } else if (group == string.Empty) {
             Obberel.AppLogger.onSubEnd("PVP-Level-" + level);            
         } else if (group == "lan") {
             Obberel.AppLogger.onSubEnd("PVP-Lan");            

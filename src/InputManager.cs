@@ -111,9 +111,12 @@ public class InputManager : MonoBehaviour {
     }
 
     public void reset(int size) {
-        // Changes the static sizes for every instance and clears the board.
+        // Changes the static sizes for every instance, clears the board and forgets the last
+        // opponent stone.
         sizeX = size;
         sizeY = size;
+        prevX = -1;
+        prevY = -1;
         cellSizeX = (c1.position.x - c0.position.x) / sizeX;
         cellSizeY = (c1.position.y - c0.position.y) / sizeY;
         isSet = new bool[sizeX,sizeY];
@@ -207,7 +210,9 @@ public class InputManager : MonoBehaviour {
             return;
         }
         Vector3 pos = c0.transform.position + new Vector3(prevX * cellSizeX, prevY * cellSizeY, 0.0f);
+        float signScale = GameManager.gameVersion == Config.gameVersion ? Config.signScale_2 : Config.signScale_0;
         signObj = Instantiate(pieceHash["Sign"] as GameObject, pos, Quaternion.identity);
+        signObj.transform.localScale = new Vector3(signScale, signScale, 1.0f);
         signObj.transform.SetParent(pieces);
         signObj.name = "Sign";
     }
