@@ -161,10 +161,10 @@ public class InputManager : MonoBehaviour {
         }
 
         Vector3 pos = c0.transform.position + new Vector3(x * cellSizeX, y * cellSizeY, 0.0f);
-        GameObject tempObj = Instantiate(pieceHash[turn] as GameObject, pos, Quaternion.identity);
-        tempObj.transform.localScale = new Vector3(pieceScale, pieceScale, 1.0f);
-        tempObj.transform.SetParent(pieces);
-        lastObj = tempObj;
+        GameObject pieceObj = Instantiate(pieceHash[turn] as GameObject, pos, Quaternion.identity);
+        pieceObj.transform.localScale = new Vector3(pieceScale, pieceScale, 1.0f);
+        pieceObj.transform.SetParent(pieces);
+        lastObj = pieceObj;
         isSet[x, y] = true;
 
         //提示

@@ -121,14 +121,14 @@ public class InputManager2 : MonoBehaviour {
 			Destroy(sign);
 		}
 
-		Vector3 target2 = c0.transform.position + new Vector3(x * cellSizeX, y * cellSizeY, 0);
-		GameObject lzq1 = Instantiate(pieceHash[turn] as GameObject, target2, Quaternion.identity);
-		lastObj = lzq1;
-		lzq1.transform.localScale = new Vector3(3, 3, 1);
-		lzq1.transform.SetParent(pieces);
+		Vector3 pos = c0.transform.position + new Vector3(x * cellSizeX, y * cellSizeY, 0);
+		GameObject pieceObj = Instantiate(pieceHash[turn] as GameObject, pos, Quaternion.identity);
+		lastObj = pieceObj;
+		pieceObj.transform.localScale = new Vector3(3, 3, 1);
+		pieceObj.transform.SetParent(pieces);
 		isSet[x, y] = true;
 
-		sign = Instantiate(pieceHash["Sign"] as GameObject, target2, Quaternion.identity);
+		sign = Instantiate(pieceHash["Sign"] as GameObject, pos, Quaternion.identity);
 		sign.transform.localScale = new Vector3(1.2f, 1.2f, 1);
 		sign.transform.SetParent(pieces);
 		sign.name = "Sign";
@@ -174,8 +174,8 @@ public class InputManager2 : MonoBehaviour {
 		if (prevX == -1 || prevY == -1) {
 			return;
 		}
-		Vector3 target2 = c0.transform.position + new Vector3(prevX * cellSizeX, prevY * cellSizeY, 0);
-		sign = Instantiate(pieceHash["Sign"] as GameObject, target2, Quaternion.identity);
+		Vector3 pos = c0.transform.position + new Vector3(prevX * cellSizeX, prevY * cellSizeY, 0);
+		sign = Instantiate(pieceHash["Sign"] as GameObject, pos, Quaternion.identity);
 		sign.transform.SetParent(pieces);
 		sign.name = "Sign";
 	}
