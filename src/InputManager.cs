@@ -155,9 +155,9 @@ public class InputManager : MonoBehaviour {
 
         // Only one last-move marker exists. It is found by name, so each new one is named "Sign"
         // as well.
-        GameObject oldSign = GameObject.Find("Sign");
-        if (oldSign != null) {
-            Destroy(oldSign);
+        GameObject sign = GameObject.Find("Sign");
+        if (sign != null) {
+            Destroy(sign);
         }
 
         Vector3 pos = c0.transform.position + new Vector3(x * cellSizeX, y * cellSizeY, 0.0f);
@@ -168,10 +168,10 @@ public class InputManager : MonoBehaviour {
         isSet[x, y] = true;
 
         //提示
-        oldSign = Instantiate(pieceHash["Sign"] as GameObject, pos, Quaternion.identity);
-        oldSign.transform.localScale = new Vector3(signScale, signScale, 1.0f);
-        oldSign.transform.SetParent(pieces);
-        oldSign.name = "Sign";
+        sign = Instantiate(pieceHash["Sign"] as GameObject, pos, Quaternion.identity);
+        sign.transform.localScale = new Vector3(signScale, signScale, 1.0f);
+        sign.transform.SetParent(pieces);
+        sign.name = "Sign";
 
         // Only opponent stones are recorded, so undo can put the marker back on the opponent's
         // last stone.
