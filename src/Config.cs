@@ -1,6 +1,6 @@
 /// <summary>
-/// Game settings. gameVersion is the version sent to the peer; the _0 scales are for the older
-/// 15x15 board and the _2 scales for the current 19x19 board.
+/// Game settings. gameVersion is the version sent to the peer; the _0 scales are for the 15x15
+/// board (the older online board and the computer match) and the _2 scales for the 19x19 board.
 /// </summary>
 public class Config {
     public const int gameVersion = 2;

@@ -143,8 +143,8 @@ public class InputManager : MonoBehaviour {
             return;
         }
 
-        float pieceScale = 3.0f;
-        float signScale = 1.2f;
+        float pieceScale;
+        float signScale;
         if (GameManager.gameVersion == Config.gameVersion) {
             pieceScale = Config.pieceScale_2;
             signScale = Config.signScale_2;

@@ -124,12 +124,12 @@ public class InputManager2 : MonoBehaviour {
 		Vector3 pos = c0.transform.position + new Vector3(x * cellSizeX, y * cellSizeY, 0);
 		GameObject pieceObj = Instantiate(pieceHash[turn] as GameObject, pos, Quaternion.identity);
 		lastObj = pieceObj;
-		pieceObj.transform.localScale = new Vector3(3, 3, 1);
+		pieceObj.transform.localScale = new Vector3(Config.pieceScale_0, Config.pieceScale_0, 1);
 		pieceObj.transform.SetParent(pieces);
 		isSet[x, y] = true;
 
 		sign = Instantiate(pieceHash["Sign"] as GameObject, pos, Quaternion.identity);
-		sign.transform.localScale = new Vector3(1.2f, 1.2f, 1);
+		sign.transform.localScale = new Vector3(Config.signScale_0, Config.signScale_0, 1);
 		sign.transform.SetParent(pieces);
 		sign.name = "Sign";
 
