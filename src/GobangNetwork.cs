@@ -299,29 +299,26 @@ public class GobangNetwork : MonoBehaviour {
     }
 
     void save() {
-        // This local hides the static field, so the check reads the client's mode, not the scene
-        // mode.
-        int mode = Nanolink.NanoClient.getInt("mode", -1);
-        if (mode == 0) {
+        // The client's mode, not the static scene mode, tells a playback.
+        int clientMode = Nanolink.NanoClient.getInt("mode", -1);
+        if (clientMode == 0) {
             return;
         }
         
-        string path = string.Empty;
+        string path = Application.persistentDataPath;
         string file = "archives_file.dat";
-        path = Application.persistentDataPath;
         // load reads from this same path and file name.
         Nanolink.NanoClient.save(path + "/" + file);
     }
 
     void load() {
-        int mode = Nanolink.NanoClient.getInt("mode", -1);
-        if (mode != 0) {
+        int clientMode = Nanolink.NanoClient.getInt("mode", -1);
+        if (clientMode != 0) {
             return;
         }
 
-        string path = string.Empty;
+        string path = Application.persistentDataPath;
         string file = "archives_file.dat";
-        path = Application.persistentDataPath;
         Nanolink.NanoClient.load(path + "/" + file);
     }
 
@@ -463,8 +460,7 @@ public class GobangNetwork : MonoBehaviour {
     public void hideReconnectInfo() {
         // This coroutine is not tracked, so each call hides the hint 0.4 s later even if it was
         // shown again meanwhile.
-        IEnumerator hideMessage = hideReconnectInfoWait(0.4f);
-        StartCoroutine(hideMessage);
+        StartCoroutine(hideReconnectInfoWait(0.4f));
     }
 
     IEnumerator hideReconnectInfoWait(float time) {
