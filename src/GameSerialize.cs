@@ -16,7 +16,7 @@ public class GameSerialize : MonoBehaviour {
     const byte CMD_EMOJI       = 3; //聊天数据包
     const byte CMD_GAMEVERSION = 4; //游戏版本包
     const byte CMD_GIVEUP      = 5; //认输数据包
-    const byte CMD_OFFENSIVE   = 6; //冒犯数据包
+    const byte CMD_OFFENSIVE   = 6; //先手数据包
 
     /**
      * @brief 序列化

@@ -128,11 +128,11 @@ public class TimeCountdown : MonoBehaviour
             giveUpWindows.SetActive(false);
 
             //显示认输信息
-            GameObject residueWindows = ui.transform.Find("ResultWindows").gameObject;
-            GameObject result = residueWindows.transform.Find("Result").gameObject;
+            GameObject resultWindows = ui.transform.Find("ResultWindows").gameObject;
+            GameObject result = resultWindows.transform.Find("Result").gameObject;
             GameObject gameOver = result.transform.Find("GameOver").gameObject;
             gameOver.GetComponent<Text>().text = "回合超时";
-            residueWindows.SetActive(true);
+            resultWindows.SetActive(true);
         }
        
     }
